@@ -17,7 +17,7 @@ namespace IxtaRia.AGAccessLayer
         
         /// <summary>
         /// Data younger than this rates a vehicle Ok. Ages at or beyond it rate Warn below
-        /// TS_LEVEL_WARN and Fail otherwise. A vehicle with no readable last time is rated Died.
+        /// TS_LEVEL_WARN and Fail otherwise. A vehicle with no readable last time is rated NoData.
         /// </summary>
         public static readonly TimeSpan TS_LEVEL_OK = TimeSpan.FromMinutes(5);
         public static readonly TimeSpan TS_LEVEL_WARN = TimeSpan.FromMinutes(30);
@@ -43,6 +43,12 @@ namespace IxtaRia.AGAccessLayer
         public static Task InitializeAsync()
         {
             return TaskEx.Run(() => Initialize());
+        }
+
+        static void Initialize()
+        {
+            _autoGraph = new AutoGRAPHAutomation();
+            IsInitialize = true;
         }
         
         static void DeInitialize()
@@ -130,7 +136,7 @@ namespace IxtaRia.AGAccessLayer
         // here. For example, a last time 12 minutes ago gives Warn, and one 45 minutes ago gives
         // Fail.
         var lastTime = GetLastTimeData();
-        var lastCarLaState = CarLAState.Died;
+        var lastCarLaState = CarLAState.NoData;
             
             //status calculate
         if (lastTime != null)
@@ -139,9 +145,9 @@ namespace IxtaRia.AGAccessLayer
             var ts = DateTime.Now - lastTime.Value;
             if (ts < TS_LEVEL_OK)
             {
-                lastCarLaState = CarLAState.Ok;
+                lastCarLaState = CarLAState.OK;
             }
-            else if (ts > TS_LEVEL_OK && ts < TS_LEVEL_WARN)
+            else if (ts >= TS_LEVEL_OK && ts < TS_LEVEL_WARN)
             {
                 lastCarLaState = CarLAState.Warn;
             }
