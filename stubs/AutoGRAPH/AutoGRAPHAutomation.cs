@@ -70,6 +70,7 @@ namespace AutoGRAPH
         public int TripsNum { get { return _trips.Count; } }
         public string TripDriverName { get { return Text(Trip, "DriverName"); } }
         public string TripEndName { get { return Text(Trip, "EndName"); } }
+        public string TripEndAddress { get { return Text(Trip, "EndAddress"); } }
         public string TripEndRealTime { get { return Text(Trip, "EndRealTime"); } }
         public string TripRealCont { get { return Text(Trip, "RealCont"); } }
         public double TripEndLatitude { get { return Number(Trip, "EndLatitude"); } }

@@ -29,7 +29,7 @@ namespace AGActualDataReporter.Tests
   <Group Name=""Trucks"">
     <Car Device=""2001"" Model=""KamAZ"" Number=""B1"" LastTime=""2026-12-01 15:30:00"">
       <Trip Start=""2026-11-30 06:00:00"" End=""2026-11-30 09:00:00"" Distance=""5000""/>
-      <Trip Start=""2026-12-01 06:00:00"" End=""2026-12-01 09:00:00"" EndName=""Depot"" EndRealTime=""2026-12-01 09:05:00"" Distance=""84200"" MaxSpeed=""72"" Motor1Hours=""3"" Tank1EndLevel=""40""/>
+      <Trip Start=""2026-12-01 06:00:00"" End=""2026-12-01 09:00:00"" EndName=""Depot"" EndAddress=""Lenina 1"" EndRealTime=""2026-12-01 09:05:00"" Distance=""84200"" MaxSpeed=""72"" Motor1Hours=""3"" Tank1EndLevel=""40""/>
       <Trip Start=""2026-12-01 10:00:00"" End=""2026-12-01 12:00:00"" Distance=""1000""/>
     </Car>
     <Car Device=""2002"" Model=""ZIL"" Number=""B2"" LastTime="""" Flags=""134218760"" Sensor1=""1""/>
@@ -98,6 +98,7 @@ namespace AGActualDataReporter.Tests
             var trip = await AutographApi.GetCarDistanceAsync(2001, Day, Day.AddDays(1));
             Assert.Equal(84.2, trip.TripDistance, 6);
             Assert.Equal("Depot", trip.TripEndName);
+            Assert.Equal("Lenina 1", trip.TripEndAddress);
             Assert.Equal(new DateTime(2026, 12, 1, 9, 5, 0), trip.TripEndRealTime);
             Assert.Equal(72, trip.TripMaxSpeed);
             Assert.Equal(40, trip.TripTank1EndLevel);

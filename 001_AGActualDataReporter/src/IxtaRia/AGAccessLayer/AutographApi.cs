@@ -183,8 +183,8 @@ namespace IxtaRia.AGAccessLayer
 
         /// <summary>
         /// Returns the first trip computed for the device in the window [startTime, endTime], or
-        /// null when the server reports no trips. The times are sent as text in dd.MM.yyyy HH:mm:ss
-        /// form.
+        /// null when the server reports no trips or the computation fails. The times are sent as
+        /// text in dd.MM.yyyy HH:mm:ss form.
         /// </summary>
         public static Task<AutographTripData> GetCarDistanceAsync(int carDevice, DateTime startTime, DateTime endTime)
         {
@@ -199,9 +199,9 @@ namespace IxtaRia.AGAccessLayer
                                             {
                                                 try
                                                 {
-                                                    // Any exception from the computation is discarded.
-                                                    // The trip count read next then reflects whatever
-                                                    // state the COM object holds.
+                                                    // Any exception from the computation is discarded,
+                                                    // and the car gets no trip data rather than the
+                                                    // trips of an earlier computation.
                                                     _autoGraph.WaitForComputing("*", carDevice,
                                                                                 startTime.ToString("dd.MM.yyyy HH:mm:ss"),
                                                                                 endTime.ToString("dd.MM.yyyy HH:mm:ss"),
@@ -209,6 +209,7 @@ namespace IxtaRia.AGAccessLayer
                                                 }
                                                 catch (Exception)
                                                 {
+                                                    return null;
                                                 }
 
                                                 if (_autoGraph.TripsNum > 0)
@@ -220,7 +221,7 @@ namespace IxtaRia.AGAccessLayer
                                                                          {
                                                                              TripDriverName = _autoGraph.TripDriverName,
                                                                              TripEndName = _autoGraph.TripEndName,
-                                                                             TripEndAddress = _autoGraph.TripEndName,
+                                                                             TripEndAddress = _autoGraph.TripEndAddress,
                                                                              TripEndLatitude = _autoGraph.TripEndLatitude,
                                                                              TripEndLongitude = _autoGraph.TripEndLongitude,
                                                                              TripEndRealTime =
