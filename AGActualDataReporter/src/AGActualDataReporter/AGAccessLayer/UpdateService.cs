@@ -45,11 +45,10 @@ namespace AGActualDataReporter.AGAccessLayer
             var dataDate = new DateTime(carLastTime.Value.Year, carLastTime.Value.Month, carLastTime.Value.Day);
             var dataDateEnd = dataDate.AddDays(1);
 
-            var tripData = await
+            return await
                     IxtaRia.AGAccessLayer.AutographApi.GetCarDistanceAsync(car.Data.CarDevice,
                                                                                  dataDate,
                                                                                  dataDateEnd);
-            return tripData;
         }
     }
 }

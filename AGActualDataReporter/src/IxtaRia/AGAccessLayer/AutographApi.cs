@@ -107,11 +107,9 @@ namespace IxtaRia.AGAccessLayer
                         carOnlineData.CarCoord = null;
                     }
 
-                    string carName = _autoGraph.CarModel + " - " + _autoGraph.CarNumber;
-
                     yield return new Car
                                      {
-                                         Name = carName,
+                                         Name = _autoGraph.CarModel + " - " + _autoGraph.CarNumber,
                                          GroupName = _autoGraph.GroupName,
                                          Data = carData,
                                          CarId = Guid.NewGuid(),
@@ -157,7 +155,7 @@ namespace IxtaRia.AGAccessLayer
             }
         }
 
-        var offlineData = new AutographOnlineData
+        return new AutographOnlineData
             {
                 Status = lastCarLaState,
                 CarLastTime = lastTime,
@@ -177,8 +175,6 @@ namespace IxtaRia.AGAccessLayer
                     Sensor8State = Convert.ToBoolean(_autoGraph.CarSensor8),
                 }
             };
-
-            return offlineData;
         }
 
         /// <summary>
@@ -217,7 +213,7 @@ namespace IxtaRia.AGAccessLayer
                                                     // Trip indexes are 1-based; only the first trip is
                                                     // read.
                                                     _autoGraph.TripIndex = 1;  
-                                                    var tripResult = new AutographTripData
+                                                    return new AutographTripData
                                                                          {
                                                                              TripDriverName = _autoGraph.TripDriverName,
                                                                              TripEndName = _autoGraph.TripEndName,
@@ -230,32 +226,31 @@ namespace IxtaRia.AGAccessLayer
                                                                              TripTank1EndLevel =
                                                                                  _autoGraph.TripTank1EndLevel != 0
                                                                                      ? _autoGraph.TripTank1EndLevel
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripRealCont = _autoGraph.TripRealCont,
                                                                              TripTank2EndLevel =
                                                                                  _autoGraph.TripTank2EndLevel != 0
                                                                                      ? _autoGraph.TripTank2EndLevel
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripTank3EndLevel =
                                                                                  _autoGraph.TripTank3EndLevel != 0
                                                                                      ? _autoGraph.TripTank3EndLevel
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripTank4EndLevel =
                                                                                  _autoGraph.TripTank4EndLevel != 0
                                                                                      ? _autoGraph.TripTank4EndLevel
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripMoto1 =
                                                                                  _autoGraph.TripMotor1Hours != 0
                                                                                      ? _autoGraph.TripMotor1Hours
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripMoto2 =
                                                                                  _autoGraph.TripMotor2Hours != 0
                                                                                      ? _autoGraph.TripMotor2Hours
-                                                                                     : (double?) null,
+                                                                                     : null,
                                                                              TripMaxSpeed = _autoGraph.TripMaxSpeed,
                                                                              TripAverSpeed = _autoGraph.TripAverSpeed
                                                                          };
-                                                    return tripResult;
                                                 }
                                                 return null;
                                             }
@@ -270,8 +265,7 @@ namespace IxtaRia.AGAccessLayer
         private static bool GetCoordFlag(int carFlags)
         {
             // Bit 0x8000000, which is 2^27, of CarFlags.
-            var flag = (carFlags & 0x8000000);
-            return Convert.ToBoolean(flag);
+            return Convert.ToBoolean(carFlags & 0x8000000);
         }
 
         /// <summary>
@@ -282,8 +276,7 @@ namespace IxtaRia.AGAccessLayer
         private static bool GetStopFlag(int carFlags)
         {
             // Bit 1024, which is 2^10, of CarFlags.
-            var flag = (carFlags & 1024);
-            return Convert.ToBoolean(flag);
+            return Convert.ToBoolean(carFlags & 1024);
         }
 
         /// <summary>
@@ -294,8 +287,7 @@ namespace IxtaRia.AGAccessLayer
         private static bool GetPowerFlag(int carFlags)
         {
             // Bit 8, which is 2^3, of CarFlags.
-            var flag = (carFlags & 8);
-            return Convert.ToBoolean(flag);
+            return Convert.ToBoolean(carFlags & 8);
         }
 
         /// <summary>
@@ -321,16 +313,12 @@ namespace IxtaRia.AGAccessLayer
 
         private static DateTime? GetLastATimeData()
         {
-            var res = GetTime(_autoGraph.CarLastATime);
-
-            return res;
+            return GetTime(_autoGraph.CarLastATime);
         }
 
         private static DateTime? GetLastTimeData()
         {
-            var res = GetTime(_autoGraph.CarLastTime);
-
-            return res;
+            return GetTime(_autoGraph.CarLastTime);
         }
 
         /// <summary>
